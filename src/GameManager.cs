@@ -219,6 +219,8 @@ public class GameManager : MonoBehaviour
     public void ReloadCurrentLevel()
     {
         Time.timeScale = 1;
+        // The reloaded level counts its enemies again.
+        enemiesInScene = 0;
         LoadLevelIndex(currentLevelIndex);
     }
 
