@@ -66,8 +66,8 @@ public class Host
             case "sail" when player != null && words.Length == 3 && Number(words[2], out value):
                 sticks[player] = new Vector2(sticks.GetValueOrDefault(player).x, value);
                 return true;
-            case "pause" when player != null && Object.FindObjectsOfType<PauseMenuScript>().Length > 0:
-                Object.FindObjectsOfType<PauseMenuScript>()[0].Pause(int.Parse(words[1]));
+            case "pause" when player != null && Object.FindObjectsOfType<PauseMenuScript>().FirstOrDefault() is PauseMenuScript pauseMenu:
+                pauseMenu.Pause(int.Parse(words[1]));
                 return true;
             case "ram" when words.Length == 3:
                 return Ram(Boat(words[1]), Boat(words[2]));

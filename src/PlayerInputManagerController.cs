@@ -95,9 +95,9 @@ public class PlayerInputManagerController : MonoBehaviour
     /// </summary>
     public void SetupPlayersForLevel()
     {
+        SwitchToPlayerControls();
         for (int i = 0; i < players.Count; i++)
         {
-            players[i].SwitchCurrentActionMap("Player");
             players[i].GetComponent<BoatController>().GetLevelAssets(i);
         }
     }

@@ -106,7 +106,7 @@ namespace UnityEngine
 
         /// <summary>The enabled behaviours on active objects, as they are when the call comes.</summary>
         private static IEnumerable<MonoBehaviour> Behaviours() =>
-            live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray()
+            live.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray()
                 .Where(b => b && b.enabled && b.gameObject.activeInHierarchy);
 
         private static void StartAll()
