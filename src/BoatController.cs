@@ -150,7 +150,7 @@ public class BoatController : MonoBehaviour
     }
 
     /// <summary>
-    /// Health can fall below zero; any value at or below zero calls Die.
+    /// Health can fall below zero; the first value at or below zero calls Die.
     /// </summary>
     public void TakeDamage(float damageAmount, Vector2 force)
     {
@@ -164,7 +164,7 @@ public class BoatController : MonoBehaviour
             hudController.SetHealthSlider(currentHealth);
         }
 
-        if(currentHealth <= 0)
+        if(currentHealth <= 0 && !isDead)
         {
             Die();
         }

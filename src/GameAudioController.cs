@@ -97,9 +97,9 @@ public class GameAudioController : MonoBehaviour
         if (sound == null)
             return;
 
-        // Starting at zero is what makes the fade audible; a source already playing is left silent
-        // here.
-        sound.volume = 0;
+        // Starting at zero is what makes the fade audible; a source already playing just takes the
+        // target volume.
+        sound.volume = sound.isPlaying ? maxSoundVolume : 0;
         if (!sound.isPlaying)
         {
             StartCoroutine(FadeInSound(sound, maxSoundVolume, fadeInTime));
@@ -125,6 +125,9 @@ public class GameAudioController : MonoBehaviour
             currentTime += Time.deltaTime;
             yield return null;
         }
+
+        if (sound == null)
+            yield break;
 
         // Snaps to the exact target since the last step stops short of it.
         sound.volume = maxSoundVolume;

@@ -170,8 +170,7 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Realtime is not used, so the 0.5s wait after freezing time may not finish while timeScale is
-    /// 0.
+    /// The 0.5s wait after freezing time is realtime, so players are set up during the countdown.
     /// </summary>
     IEnumerator WaitForLevel()
     {
@@ -182,7 +181,7 @@ public class GameManager : MonoBehaviour
 
         playerInputManagerController.TogglePlayersCanJoin(false);
         Time.timeScale = 0;
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSecondsRealtime(0.5f);
         playerInputManagerController.SetupPlayersForLevel();
         DisplayObjectiveFadeOut();
     }
@@ -234,6 +233,7 @@ public class GameManager : MonoBehaviour
 
     public void LoadMainMenu()
     {
+        StopAllCoroutines();
         StartCoroutine(LoadMainMenuAsync());
         enemiesInScene = 0;
     }
@@ -249,6 +249,7 @@ public class GameManager : MonoBehaviour
         DestroyAllPlayers();
         SceneManager.LoadScene("MainMenu");
         Time.timeScale = 1;
+        startingState = StartGameState.Done;
         currentState = GameManagerStates.MainMenu;
     }
 

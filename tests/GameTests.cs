@@ -90,18 +90,17 @@ public class GameTests
         Assert.Equal("MultiplayerLobby", Scene);
         Run("wait 0.15");
         Assert.Equal("Level1", Scene);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Slider>(), s => Path(s) == "PlayerHud0/Health");
         TextMeshProUGUI text = LevelText;
         foreach ((string wait, string shown) in new[] { ("1", "Sink 1 enemy boat"), ("1.5", "Ready?"), ("1", "3"), ("1", "2"), ("0.75", "1"), ("0.55", "Go!") })
         {
             Run("wait " + wait);
             Assert.Equal((shown, 0f), (text.text, Time.timeScale));
         }
-        Run("wait 0.7");
-        Assert.Equal(("", 1f), (text.text, Time.timeScale));
-        Assert.DoesNotContain(Object.FindObjectsOfType<Slider>(), s => Path(s) == "PlayerHud0/Health");
-        Run("wait 0.7");
         Assert.Equal((100f, 100f), (Slider("PlayerHud0/Health").value, Slider("PlayerHud0/Health").maxValue));
         Assert.Equal("Player", PlayerInput.all[0].currentActionMap.name);
+        Run("wait 0.7");
+        Assert.Equal(("", 1f), (text.text, Time.timeScale));
     }
 
     [Fact]
@@ -176,7 +175,7 @@ public class GameTests
         for (int level = 1; level <= 4; level++)
         {
             Run("wait 7");
-            Scenes.Enemies.Skip(1).ToList().ForEach(enemy => enemy.TakeDamage(100, Vector2.zero));
+            Scenes.Enemies.Skip(1).ToList().ForEach(enemy => { enemy.TakeDamage(100, Vector2.zero); enemy.TakeDamage(1, Vector2.zero); });
             Run("wait 2.1");
             Assert.Equal("Level" + level, Scene);
             Scenes.Enemies[0].TakeDamage(100, Vector2.zero);
@@ -251,5 +250,8 @@ public class GameTests
         Assert.InRange(background.ambient[0].volume, 0.19f, 0.2f);
         Run("wait 1.1");
         Assert.Equal((0.8f, 0.4f), (background.music[0].volume, background.ambient[0].volume));
+        audio.masterVolume = 0.5f;
+        background.VolumeChange();
+        Assert.Equal((0.5f, 0.25f), (background.music[0].volume, background.ambient[0].volume));
     }
 }

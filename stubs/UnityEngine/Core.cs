@@ -132,6 +132,8 @@ namespace UnityEngine
 
         /// <summary>Runs the routine up to its first yield now, the rest from the frame loop.</summary>
         public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -156,6 +158,13 @@ namespace UnityEngine
         internal readonly float seconds;
 
         public WaitForSeconds(float seconds) => this.seconds = seconds;
+    }
+
+    public sealed class WaitForSecondsRealtime : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSecondsRealtime(float seconds) => this.seconds = seconds;
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction

@@ -19,7 +19,7 @@ namespace UnityEngine
             public IEnumerator body;
             public int frame;
             public float until;
-            public bool endOfFrame;
+            public bool endOfFrame, realtime;
         }
 
         internal static readonly List<GameObject> live = new List<GameObject>();
@@ -29,7 +29,7 @@ namespace UnityEngine
         private static readonly List<Routine> routines = new List<Routine>();
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         private static int frame;
-        private static float fixedTime;
+        private static float fixedTime, realTime;
 
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
 
@@ -41,7 +41,7 @@ namespace UnityEngine
             pendingDestroy.Clear();
             sceneName = pendingScene = null;
             frame = 0;
-            fixedTime = Time.time = 0;
+            fixedTime = realTime = Time.time = 0;
             Time.timeScale = 1;
         }
 
@@ -80,6 +80,7 @@ namespace UnityEngine
                 scenes[sceneName]();
             }
             Time.unscaledDeltaTime = seconds;
+            realTime += seconds;
             Time.deltaTime = seconds * Time.timeScale;
             Time.time += Time.deltaTime;
 
@@ -92,7 +93,7 @@ namespace UnityEngine
             }
             StartAll();
             Broadcast("Update");
-            Resume(r => !r.endOfFrame && r.frame < frame && Time.time >= r.until);
+            Resume(r => !r.endOfFrame && r.frame < frame && (r.realtime ? realTime : Time.time) >= r.until);
             Resume(r => r.endOfFrame);
 
             Object[] doomed = pendingDestroy.ToArray();
@@ -169,8 +170,11 @@ namespace UnityEngine
             object current = routine.body.Current;
             routine.frame = frame;
             routine.endOfFrame = current is WaitForEndOfFrame;
-            routine.until = Time.time + (current is WaitForSeconds wait ? wait.seconds : 0);
+            routine.realtime = current is WaitForSecondsRealtime;
+            routine.until = current is WaitForSecondsRealtime real ? realTime + real.seconds : Time.time + (current is WaitForSeconds wait ? wait.seconds : 0);
         }
+
+        internal static void StopCoroutines(MonoBehaviour owner) => routines.RemoveAll(r => r.owner == owner);
 
         /// <summary>Resumes the routines that are due; those of destroyed or inactive objects stop.</summary>
         private static void Resume(Func<Routine, bool> due)
