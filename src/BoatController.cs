@@ -43,7 +43,7 @@ public class BoatController : MonoBehaviour
     private float currentHealth = 100;
     private float sailLength = 1;
 
-    private AnchorState isAnchored = AnchorState.Raised;
+    private AnchorState anchorState = AnchorState.Raised;
     private Vector3 lastPosition = Vector3.zero;
     private AudioSource boatImpactSound;
     public bool isDead = false;
@@ -230,8 +230,8 @@ public class BoatController : MonoBehaviour
     {
         // Squared magnitude, so the turn bonus grows fast; at speed 6.49 squared it far exceeds
         // the 1.4 multiplier at MAX_SPEED.
-        float speed = rigidBody.velocity.sqrMagnitude; //0-whatever maxspeed
-        float modifier = 1 + MAX_TURN_MODIFIER * (speed / MAX_SPEED);
+        float squaredSpeed = rigidBody.velocity.sqrMagnitude; //0-whatever maxspeed
+        float modifier = 1 + MAX_TURN_MODIFIER * (squaredSpeed / MAX_SPEED);
         transform.Rotate(Vector3.forward, horizontalInput * steerMultiplier * modifier);
     }
 
@@ -253,7 +253,7 @@ public class BoatController : MonoBehaviour
     private void MoveBoat()
     {
         // No wind drive while the anchor is dropped or raising.
-        if (isAnchored == AnchorState.Dropped || isAnchored == AnchorState.Raising)
+        if (anchorState == AnchorState.Dropped || anchorState == AnchorState.Raising)
             return;
 
         if (windController == null)
@@ -261,9 +261,9 @@ public class BoatController : MonoBehaviour
             return;
         }
 
-        float signedAngle = Mathf.Abs(Vector2.SignedAngle(-transform.right, windController.gameObject.transform.right));
+        float angleToWind = Mathf.Abs(Vector2.SignedAngle(-transform.right, windController.gameObject.transform.right));
         // Sailing with the wind gives 1, against it 0.5; example 90 degrees gives 0.75.
-        float angleModifier = 0.5f + 0.5f*(1 - (signedAngle/180));
+        float angleModifier = 0.5f + 0.5f*(1 - (angleToWind/180));
 
         rigidBody.AddForce(-transform.right * sailLength * windController.magnitude * Time.fixedDeltaTime * angleModifier * WIND_CONSTANT);
     }
